@@ -120,7 +120,7 @@ namespace ElzabRemotePrinter
             
             try
             {
-                if ((ConnectionDefinition.PrinterConnectionType)Enum.Parse(typeof(ConnectionDefinition.PrinterConnectionType), connectionTypeList[i].Text) == ConnectionDefinition.PrinterConnectionType.Serial_Port)
+                if ((ConnectionDefinition.PrinterConnectionType)Enum.Parse(typeof(ConnectionDefinition.PrinterConnectionType), connectionTypeList[i].Text) == ConnectionDefinition.PrinterConnectionType.SERIAL_USB)
                 {
                     listViewPrinters.RemoveEmbeddedControl(connectionIpList[i]);
                     listViewPrinters.RemoveEmbeddedControl(connectionTcpPortList[i]);
@@ -248,7 +248,7 @@ namespace ElzabRemotePrinter
             p.ClearConnections();
             for (var i = 0; i < listViewPrinters.Items.Count; i++)
             {
-                if ((ConnectionDefinition.PrinterConnectionType)Enum.Parse(typeof(ConnectionDefinition.PrinterConnectionType), connectionTypeList[i].Text) == ConnectionDefinition.PrinterConnectionType.Serial_Port)
+                if ((ConnectionDefinition.PrinterConnectionType)Enum.Parse(typeof(ConnectionDefinition.PrinterConnectionType), connectionTypeList[i].Text) == ConnectionDefinition.PrinterConnectionType.SERIAL_USB)
                     p.AddConnection(new ConnectionDefinition(
                         connectionSerialsList[i].Text,
                         Int32.Parse(connectionBaudrateList[i].SelectedItem.ToString()),

@@ -3,10 +3,10 @@ using Receipt.ElzabdrModule;
 namespace Receipt
 {
     /// <summary>
-    /// Base for printer connections; Connect sets the library debug mode, subclasses then open the
-    /// link.
+    /// Base for printer connections; Connect loads the library and sets its debug mode, subclasses
+    /// then open the link.
     /// </summary>
-    public class Connection
+    public abstract class Connection : IConnect
     {
         protected bool debug;
 
@@ -16,34 +16,22 @@ namespace Receipt
         }
 
         /// <summary>
-        /// Debug mode is set explicitly either way so a previous setting does not linger.
+        /// Loads the driver library before any command; subclasses that override this must call the
+        /// base first.
         /// </summary>
         public virtual void Connect()
         {
-            if (debug)
-            {
-                Elzabdr.SetDebugMode();
-            }
-            else
-            {
-                Elzabdr.ClearDebugMode();
-            }
+            Elzabdr.LoadLibrary(debug);
         }
-
-        public void Disconnect()
-        {
-            Elzabdr.CommunicationEnd();
-        }
-
 
         /// <summary>
-        /// The base connection writes an empty line to the input file.
+        /// Frees the driver library loaded in Connect.
         /// </summary>
-        public virtual string GetReceiptInputFileLine()
+        public virtual void Disconnect()
         {
-            return "";
+            Elzabdr.FreeLibrary();
         }
 
-
+        public abstract string GetReceiptInputFileLine();
     }
 }

@@ -38,7 +38,7 @@ namespace Receipt
             this.refillPaper = refillPaper;
         }
 
-        public Report(int errorNumber, string errorDescription, bool refillPaper, Tuple<string, string>[] otherData) :
+        public Report(int errorNumber, string errorDescription, bool refillPaper, params Tuple<string, string>[] otherData) :
             this (errorNumber, errorDescription, refillPaper)
         {
             foreach (Tuple<String, string> kvp in otherData)

@@ -173,6 +173,14 @@ namespace Receipt.OperationsOnPrinter
             return report;
         }
 
+        /// <summary>
+        /// This operation produces no XML answer, so callers get null.
+        /// </summary>
+        public System.Xml.Linq.XElement GetXmlAnswer()
+        {
+            return null;
+        }
+
         private string name;
         private int quantity;
         private int decimalPoint;

@@ -154,6 +154,14 @@ namespace Receipt.OperationsOnPrinter
             return this.report;
         }
 
+        /// <summary>
+        /// This operation produces no XML answer, so callers get null.
+        /// </summary>
+        public System.Xml.Linq.XElement GetXmlAnswer()
+        {
+            return null;
+        }
+
         public Report report { get; private set; }
 
         private string name;
