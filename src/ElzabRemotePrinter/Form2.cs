@@ -266,7 +266,7 @@ namespace ElzabRemotePrinter
                         ));
             }
             p.UpdateInfo();
-            Hide();
+            DialogResult = DialogResult.OK;
         }
 
         /// <summary>
@@ -274,7 +274,7 @@ namespace ElzabRemotePrinter
         /// </summary>
         private void buttonCancel_Click(object sender, EventArgs e)
         {
-            Hide();
+            DialogResult = DialogResult.Cancel;
         }
 
         /// <summary>

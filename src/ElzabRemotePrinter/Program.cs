@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
+using System.IO;
+using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 
@@ -46,16 +48,17 @@ namespace ElzabRemotePrinter
             t.Abort();
         }
         /// <summary>
-        /// Finds another process with the same name
+        /// Finds another process of the same executable running this program (under Mono the
+        /// executable is the runtime and the program one of its modules)
         /// </summary>
         public static Process PriorProcess()
         {
             Process curr = Process.GetCurrentProcess();
-            Process[] procs = Process.GetProcessesByName(curr.ProcessName);
+            Process[] procs = Process.GetProcessesByName(Path.GetFileNameWithoutExtension(curr.MainModule.FileName));
             foreach (Process p in procs)
             {
                 if ((p.Id != curr.Id) &&  
-                    (p.MainModule.FileName == curr.MainModule.FileName))
+                    p.Modules.Cast<ProcessModule>().Any(m => m.ModuleName == curr.MainModule.ModuleName))
                     return p;
             }
             return null;
