@@ -181,8 +181,8 @@ namespace ElzabRemotePrinter
             AddNewPrinter();
             connectionIdList[connectionIdList.Count - 1].Text = connection.Name;
             connectionTypeList[connectionTypeList.Count - 1].SelectedIndex = connectionTypeList[connectionTypeList.Count - 1].FindStringExact(Enum.GetName(typeof(ConnectionDefinition.PrinterConnectionType),connection.ConnectionType));
-            connectionSerialsList[connectionSerialsList.Count - 1].Text = connection.SerialPort;
             connectionSerialsList[connectionSerialsList.Count - 1].SelectedText = connection.SerialPort;
+            connectionSerialsList[connectionSerialsList.Count - 1].Text = connection.SerialPort;
             connectionBaudrateList[connectionBaudrateList.Count - 1].SelectedItem = connection.BaudRate;
             connectionIpList[connectionIpList.Count - 1].Text = connection.MasterIPForXml;
             connectionTcpPortList[connectionTcpPortList.Count - 1].Value = connection.TcpPort;
