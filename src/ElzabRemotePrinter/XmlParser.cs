@@ -231,12 +231,13 @@ namespace ElzabRemotePrinter
                 // The price becomes an integer of its digits with the separator removed, e.g.
                 // "12,50" gives 1250.
                 price = SalesDocument.GetQuantityFromString(i.SelectSingleNode("price").FirstChild.Value);
-                // Only the precision is checked, so "12,5" passes with value 125; callers must
-                // send two decimal places for a correct amount.
+                // A price has at most two decimals and is counted in grosze, so "12,5" gives 1250
+                // too.
                 if (SalesDocument.GetPrecisionFromString(i.SelectSingleNode("price").FirstChild.Value) > 2) // price precision cannot be greater than 2
                 {
                     throw new Exception("Wrong price");
                 }
+                price *= (int)Math.Pow(10, 2 - SalesDocument.GetPrecisionFromString(i.SelectSingleNode("price").FirstChild.Value));
                 // A tax rate starting with a digit is taken as a number, otherwise its first
                 // letter maps A to 1, B to 2, and so on.
                 if (Char.IsDigit(i.SelectSingleNode("tax_rate").FirstChild.Value[0]))
@@ -296,11 +297,12 @@ namespace ElzabRemotePrinter
                 int value;
                 name = payment.SelectSingleNode("name").FirstChild.Value;
                 value = SalesDocument.GetQuantityFromString(payment.SelectSingleNode("value").FirstChild.Value);
-                // Same two-decimal rule as prices, e.g. "10.00" gives 1000.
+                // Same two-decimal rule as prices, e.g. "10.00" and "10" give 1000.
                 if (SalesDocument.GetPrecisionFromString(payment.SelectSingleNode("value").FirstChild.Value) > 2) // price precision cannot be greater than 2
                 {
                     throw new Exception("Wrong value");
                 }
+                value *= (int)Math.Pow(10, 2 - SalesDocument.GetPrecisionFromString(payment.SelectSingleNode("value").FirstChild.Value));
 
                 document.AddElement(new FillPayment(number, name, value, 0));
             }
@@ -390,6 +392,7 @@ namespace ElzabRemotePrinter
                 {
                     throw new Exception("Wrong price");
                 }
+                price *= (int)Math.Pow(10, 2 - SalesDocument.GetPrecisionFromString(i.SelectSingleNode("price").FirstChild.Value));
 
                 try
                 {
