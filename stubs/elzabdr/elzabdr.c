@@ -13,6 +13,7 @@
 
 #define WIDTH 40
 #define EXTRA_LINES 20
+#define RULE "========================================"
 
 enum { E_NO_LINK = 1, E_ORDER, E_TOO_LONG, E_NOTHING_SOLD, E_PARAMETER, E_RATE, E_PAPER };
 static const char *messages[] = { "", "No communication with the printer", "Command out of order",
@@ -21,8 +22,7 @@ static const char *messages[] = { "", "No communication with the printer", "Comm
 enum { NONE, RECEIPT, INVOICE, NONFISCAL, COMPOUNDING, PRESCRIPTION, PRESCRIPTION_COMPOUNDING };
 static const char *UNIQUE_NUMBER = "ELZ12345678";
 
-static int link_open, debug_mode, doc, last_receipt, daily_reports, sold, extra_lines;
-static char address[64];
+static int link_open, doc, last_receipt, daily_reports, sold, extra_lines;
 static long long total, paid, doc_totals[7], day_totals[7];
 static int vat[7] = { 2300, 800, 500, 0, 0, 0, 0 };
 static char payments[4096], footer[4096];
@@ -114,22 +114,13 @@ static int in_sale(void) { return link_open && (doc == RECEIPT || doc == INVOICE
 #define NEED_DOC(d) do { NEED_LINK(); if (doc != (d)) return E_ORDER; } while (0)
 #define NEED_SALE() do { NEED_LINK(); if (!in_sale()) return E_ORDER; } while (0)
 
-int SetDebugMode(void) { debug_mode = 1; return 0; }
-int ClearDebugMode(void) { debug_mode = 0; return 0; }
+/* Debug mode changes nothing in what is printed. */
+int SetDebugMode(void) { return 0; }
+int ClearDebugMode(void) { return 0; }
 
-int CommunicationInit(int port, int speed, int timeout)
-{
-    snprintf(address, sizeof address, "COM%d at %d", port, speed);
-    link_open = 1;
-    return 0;
-}
-
-int CommunicationInit2(const char *ip, int port, int timeout)
-{
-    snprintf(address, sizeof address, "%s:%d", ip, port);
-    link_open = 1;
-    return 0;
-}
+/* The port or address is not used: no connection is made. */
+int CommunicationInit(int port, int speed, int timeout) { link_open = 1; return 0; }
+int CommunicationInit2(const char *ip, int port, int timeout) { link_open = 1; return 0; }
 
 /* A document still open when the link closes is lost. */
 int CommunicationEnd(void)
@@ -175,7 +166,7 @@ static int begin(int kind, const char *title)
     extra_lines = 0;
     memset(doc_totals, 0, sizeof doc_totals);
     payments[0] = footer[0] = 0;
-    paper("========================================");
+    paper(RULE);
     return paper("%s", title);
 }
 
@@ -418,7 +409,7 @@ int DailyReport(int unconditionally)
     if (!sold && !unconditionally)
         return E_NOTHING_SOLD;
     long long sum = 0;
-    paper("========================================");
+    paper(RULE);
     paper("DAILY REPORT No %d", ++daily_reports);
     for (int i = 0; i < 7; i++) {
         paper("%s", row(money(day_totals[i]), "  %c %6s%%", letter(i + 1), fixed(vat[i], 2)));
@@ -434,7 +425,7 @@ int universalNonFiscalPrintoutBegin(void)
 {
     NEED_DOC(NONE);
     doc = NONFISCAL;
-    paper("========================================");
+    paper(RULE);
     return paper("NON-FISCAL PRINTOUT");
 }
 
@@ -500,7 +491,7 @@ int medicineValuation(const char *name, const char *form, const char *content, i
         return E_RATE;
     if (bad_decimals(decimals))
         return E_PARAMETER;
-    paper("========================================");
+    paper(RULE);
     paper("MEDICINE VALUATION");
     people(accepted, prepared, released, prescription);
     medicine(name, form, content, quantity, decimals, unit);
@@ -512,7 +503,7 @@ int compoundingMedicineValuationBegin(const char *name, const char *form, const 
     const char *accepted, const char *prepared, const char *released, const char *prescription)
 {
     NEED_DOC(NONE);
-    paper("========================================");
+    paper(RULE);
     paper("COMPOUNDED MEDICINE VALUATION");
     people(accepted, prepared, released, prescription);
     int r = medicine(name, form, content, quantity, decimals, unit);
@@ -543,7 +534,7 @@ int prescriptionValuationBegin(const char *accepted, const char *prepared, const
 {
     NEED_DOC(NONE);
     doc = PRESCRIPTION;
-    paper("========================================");
+    paper(RULE);
     paper("PRESCRIPTION VALUATION");
     people(accepted, prepared, released, prescription);
     return 0;
