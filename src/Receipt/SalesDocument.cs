@@ -41,8 +41,8 @@ namespace Receipt
 
         public void Pause()
         {
-            // Throws if no handler is attached to PauseReceipt.
-            PauseReceipt();
+            // Without a handler attached to PauseReceipt there is nothing to wait for.
+            PauseReceipt?.Invoke();
         }
 
         /// <summary>

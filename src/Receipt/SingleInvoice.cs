@@ -140,9 +140,9 @@ namespace Receipt
                 }
                 else if (discountSurcharge != null)
                 {
-                    // The mode adds 1 for an amount instead of a percentage and 1 for a surcharge,
-                    // e.g. a percentage discount gives 0, an amount surcharge gives 2.
-                    Elzabdr.ReceiptEndEx(discountSurcharge.amount, Convert.ToInt32(!discountSurcharge.isPercentage) + Convert.ToInt32(!discountSurcharge.isDiscount));
+                    // The mode adds 1 for an amount instead of a percentage and 2 for a surcharge,
+                    // e.g. a percentage discount gives 0, an amount surcharge gives 3.
+                    Elzabdr.ReceiptEndEx(discountSurcharge.amount, Convert.ToInt32(!discountSurcharge.isPercentage) + 2 * Convert.ToInt32(!discountSurcharge.isDiscount));
                     Elzabdr.PrintControl(0);
                 }
                 else
@@ -175,9 +175,12 @@ namespace Receipt
             if (connection != null)
                 input.Add(connection.GetReceiptInputFileLine());
 
-            // Fields are tab-separated in the order the printer call takes them, with copies and
-            // the signature flag at the end.
-            input.Add("F2" + '\t' + number + '\t' + type + '\t' + sellerName[0] + '\t' + sellerName[1] + '\t' + sellerName[2] + '\t' + sellerName[3] + '\t' + sellerName[4] + '\t' + sellerName[5] + '\t' + sellerSignature + '\t' + purchaserName[0] + '\t' + purchaserName[1] + '\t' + purchaserName[2] + '\t' + purchaserName[3] + '\t' + purchaserName[4] + '\t' + purchaserName[5] + '\t' + purchaserSignature + '\t' + paymentDeadline + '\t' + paymentForm + '\t' + numberOfCopies.ToString() + '\t' + System.Convert.ToInt32(printSignatureFields).ToString());
+            // Fields are tab-separated in the order the printer call takes them; a detailed invoice
+            // has copies and the signature flag at the end.
+            if (isDetailed)
+                input.Add("F2" + '\t' + number + '\t' + type + '\t' + sellerName[0] + '\t' + sellerName[1] + '\t' + sellerName[2] + '\t' + sellerName[3] + '\t' + sellerName[4] + '\t' + sellerName[5] + '\t' + sellerSignature + '\t' + purchaserName[0] + '\t' + purchaserName[1] + '\t' + purchaserName[2] + '\t' + purchaserName[3] + '\t' + purchaserName[4] + '\t' + purchaserName[5] + '\t' + purchaserSignature + '\t' + paymentDeadline + '\t' + paymentForm + '\t' + numberOfCopies.ToString() + '\t' + System.Convert.ToInt32(printSignatureFields).ToString());
+            else
+                input.Add("F" + '\t' + number + '\t' + purchaserName[0] + '\t' + purchaserName[1] + '\t' + purchaserName[2] + '\t' + purchaserName[3] + '\t' + purchaserName[4] + '\t' + purchaserName[5] + '\t' + NIP);
 
             foreach (IReceiptElement element in listOfElements)
             {

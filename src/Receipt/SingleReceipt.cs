@@ -52,8 +52,9 @@ namespace Receipt
                     }
                 }
 
-                // Both skip paths return a success report without printing anything.
-                if (numberOfItems == 0 && !Receipt.ElzabdrModule.Elzabdr.IsPrinterPharmacy())     //It must be at least one item on the receipt if the printer isn't pharmacy printer
+                // A receipt without items returns a success report without printing anything; one
+                // with pharmacy items for another printer is refused.
+                if (numberOfItems == 0 && numberOfPharmaItems == 0 && !Receipt.ElzabdrModule.Elzabdr.IsPrinterPharmacy())     //It must be at least one item on the receipt if the printer isn't pharmacy printer
                 {
                     report = new Report(0, "", false, Tuple.Create("type", "receipt"), Tuple.Create("receipt_number", receiptNumber.ToString()), Tuple.Create("unique_number", uniqueNumber.ToString()));
                     return;
@@ -61,8 +62,7 @@ namespace Receipt
 
                 if(numberOfPharmaItems > 0 && !Receipt.ElzabdrModule.Elzabdr.IsPrinterPharmacy())
                 {
-                    report = new Report(0, "", false, Tuple.Create("type", "receipt"), Tuple.Create("receipt_number", receiptNumber.ToString()), Tuple.Create("unique_number", uniqueNumber.ToString()));
-                    return;
+                    throw new ReceiptException("Pharmacy items need a pharmacy printer");
                 }
 
                 if (onlyToEJ)
@@ -93,10 +93,9 @@ namespace Receipt
                 {
                     if(discountSurcharge != null)
                     {
-                        // The mode is the sum of !isPercentage and !isDiscount, so 0 to 2: a
-                        // percent discount is 0 and an amount surcharge is 2. A percent surcharge
-                        // and an amount discount both give 1.
-                        Receipt.ElzabdrModule.Elzabdr.ReceiptEndEx(discountSurcharge.amount, Convert.ToInt32(!discountSurcharge.isPercentage) + Convert.ToInt32(!discountSurcharge.isDiscount));
+                        // The mode adds 1 for an amount instead of a percentage and 2 for a
+                        // surcharge: a percent discount is 0 and an amount surcharge is 3.
+                        Receipt.ElzabdrModule.Elzabdr.ReceiptEndEx(discountSurcharge.amount, Convert.ToInt32(!discountSurcharge.isPercentage) + 2 * Convert.ToInt32(!discountSurcharge.isDiscount));
                     }
                     else
                     {

@@ -378,13 +378,14 @@ static int end(long long adjustment)
 
 int ReceiptEnd(int discount) { NEED_SALE(); return end(-value_of(total, 4, discount)); }
 
-/* type 0: percent discount (hundredths), 1: amount discount, 2: amount surcharge */
+/* type: 1 more for an amount instead of a percent (hundredths), 2 more for a surcharge instead of a discount */
 int ReceiptEndEx(int discount, int type)
 {
     NEED_SALE();
-    if (type < 0 || type > 2)
+    if (type < 0 || type > 3)
         return E_PARAMETER;
-    return end(type == 0 ? -value_of(total, 4, discount) : type == 1 ? -discount : discount);
+    long long v = type & 1 ? discount : value_of(total, 4, discount);
+    return end(type & 2 ? v : -v);
 }
 
 int ReceiptCancel(void) { NEED_SALE(); doc = NONE; return paper("*** CANCELLED ***"); }

@@ -115,9 +115,7 @@ namespace Receipt.OperationsOnPrinter
             else {
                 try
                 {
-                    // Unlike the other text arguments, unit is passed here without code-page
-                    // conversion.
-                    ElzabdrModule.Elzabdr.CompoundingMedicineValuationBegin(SalesDocument.ToCurrentCodePage(name), SalesDocument.ToCurrentCodePage(formAndDose), SalesDocument.ToCurrentCodePage(packageContent), quantity, decimalPoint, unit, SalesDocument.ToCurrentCodePage(accepted), SalesDocument.ToCurrentCodePage(prepared), SalesDocument.ToCurrentCodePage(released), SalesDocument.ToCurrentCodePage(prescription));
+                    ElzabdrModule.Elzabdr.CompoundingMedicineValuationBegin(SalesDocument.ToCurrentCodePage(name), SalesDocument.ToCurrentCodePage(formAndDose), SalesDocument.ToCurrentCodePage(packageContent), quantity, decimalPoint, SalesDocument.ToCurrentCodePage(unit), SalesDocument.ToCurrentCodePage(accepted), SalesDocument.ToCurrentCodePage(prepared), SalesDocument.ToCurrentCodePage(released), SalesDocument.ToCurrentCodePage(prescription));
                     foreach (MedicineComponent c in components)
                     {
                         ElzabdrModule.Elzabdr.AddMedicineComponent(SalesDocument.ToCurrentCodePage(c.name), c.quantity, c.decimalPoint, SalesDocument.ToCurrentCodePage(c.unit), c.value);

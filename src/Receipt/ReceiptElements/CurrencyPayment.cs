@@ -35,9 +35,9 @@ namespace Receipt.ReceiptElements
             this.valueInAdditionalCurrency = valueInAdditionalCurrency;
             this.exchangeRate = exchangeRate;
             this.isChange = isChange;
-            // The exchange rate is parsed with the current culture, e.g. 100 at "4.25" gives 425;
-            // an unparsable string throws here.
-            this.equivalentInBaseCurrency = (UInt32)Math.Round(valueInAdditionalCurrency * Double.Parse(exchangeRate), 0, MidpointRounding.AwayFromZero);
+            // The exchange rate is read as it is sent to the printer, e.g. 100 at "4.25" or "4,25"
+            // gives 425; an unparsable string throws here.
+            this.equivalentInBaseCurrency = (UInt32)Math.Round(valueInAdditionalCurrency * SalesDocument.GetQuantityFromString(exchangeRate) / Math.Pow(10, SalesDocument.GetPrecisionFromString(exchangeRate)), 0, MidpointRounding.AwayFromZero);
         }
 
         public void SendToPrinter()
