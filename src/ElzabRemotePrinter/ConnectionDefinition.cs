@@ -29,12 +29,13 @@ namespace ElzabRemotePrinter
         [XmlIgnore]
         public IPAddress Ip { get; set; }
         /// <summary>
-        /// The address is stored as text. Empty or missing text reads back as a null Ip.
+        /// The address is stored as text. Empty or missing text reads back as a null Ip, which is
+        /// written as no element.
         /// </summary>
         [XmlElement("Ip")]
         public string MasterIPForXml
         {
-            get { return this.Ip.ToString(); }
+            get { return this.Ip?.ToString(); }
             set
             {
                 this.Ip = String.IsNullOrEmpty(value) ? null : IPAddress.Parse(value);

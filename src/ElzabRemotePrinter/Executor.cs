@@ -69,6 +69,10 @@ namespace ElzabRemotePrinter
                         {
                             answer.Add(new XElement("result", "ERROR"));
                             answer.Add(new XElement("message", e.Message));
+                            if (!connection.StayConnected)
+                            {
+                                connection.Disconnect();
+                            }
                         }
                     }
                     else

@@ -233,8 +233,12 @@ namespace ElzabRemotePrinter
             connectionDeleteList[connectionDeleteList.Count - 1].Text = "X";
             connectionDeleteList[connectionDeleteList.Count - 1].Click += button_connectionDeleteClicked;
 
-            listViewPrinters.AddEmbeddedControl(connectionSerialsList[connectionSerialsList.Count - 1],2,listViewPrinters.Items.Count - 1);
-            listViewPrinters.AddEmbeddedControl(connectionBaudrateList[connectionSerialsList.Count - 1], 3, listViewPrinters.Items.Count - 1); 
+            // Setting the data source selects SERIAL_USB, whose handler has placed these already.
+            if (connectionSerialsList[connectionSerialsList.Count - 1].Parent != listViewPrinters)
+            {
+                listViewPrinters.AddEmbeddedControl(connectionSerialsList[connectionSerialsList.Count - 1],2,listViewPrinters.Items.Count - 1);
+                listViewPrinters.AddEmbeddedControl(connectionBaudrateList[connectionSerialsList.Count - 1], 3, listViewPrinters.Items.Count - 1); 
+            }
         }
         /// <summary>
         /// Save printers lits if all connections are correct, hide form).

@@ -36,9 +36,10 @@ namespace ElzabRemotePrinter
             try
             {
                 Receipt.ElzabdrModule.Elzabdr.UniversalNonFiscalPrintoutBegin();
+                int index = 0;
                 foreach (var element in this.listOfElements)
                 {
-                    if (this.pauseCollection.Contains(this.listOfElements.IndexOf(element)))
+                    if (this.pauseCollection.Contains(index++))
                         this.Pause();
                     element.SendToPrinter();
                 }
@@ -60,8 +61,8 @@ namespace ElzabRemotePrinter
 
         public void Pause()
         {
-            // Raising the event with no subscriber throws NullReferenceException.
-            this.PauseReceipt();
+            // With no subscriber there is nothing to wait for.
+            this.PauseReceipt?.Invoke();
         }
 
         public Report GetReport()

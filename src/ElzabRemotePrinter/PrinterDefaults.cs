@@ -17,11 +17,17 @@ namespace ElzabRemotePrinter
         public PrinterDefaults(Connection connection)
         {
             connection.Connect();
-            this.MaxArticleNameLength = Elzabdr.GetMaxAmountOfCharactersInLine();
-            this.MaxArticleDescriptionLength = Elzabdr.GetMaxAmountOfCharactersInArticleDescription();
-            // A line limit of 40 and a description limit of 20 give 100.
-            this.MaxArticleNameLengthWithDescription = this.MaxArticleNameLength + 3 * this.MaxArticleDescriptionLength;
-            connection.Disconnect();
+            try
+            {
+                this.MaxArticleNameLength = Elzabdr.GetMaxAmountOfCharactersInLine();
+                this.MaxArticleDescriptionLength = Elzabdr.GetMaxAmountOfCharactersInArticleDescription();
+                // A line limit of 40 and a description limit of 20 give 100.
+                this.MaxArticleNameLengthWithDescription = this.MaxArticleNameLength + 3 * this.MaxArticleDescriptionLength;
+            }
+            finally
+            {
+                connection.Disconnect();
+            }
         }
 
         public PrinterDefaults() { }

@@ -34,7 +34,8 @@ namespace ElzabRemotePrinter
             if (this.connections.Keys.Contains(id))
             {
                 ConnectionDefinition connectionDefinition;
-                while (!this.connections.TryGetValue(id, out connectionDefinition));
+                // A printer removed meanwhile gives null too.
+                this.connections.TryGetValue(id, out connectionDefinition);
                 return connectionDefinition;
             }
             else

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -19,6 +20,8 @@ namespace ElzabRemotePrinter
         public byte[] buffer = new byte[BufferSize];
         // Received data string.
         public StringBuilder sb = new StringBuilder();
+        // Keeps a character split between two reads until its last bytes arrive.
+        public Decoder decoder = Encoding.UTF8.GetDecoder();
     }
 
     public class AsynchronousSocketListener
@@ -26,6 +29,8 @@ namespace ElzabRemotePrinter
         // Thread signal.
         public static ManualResetEvent allDone = new ManualResetEvent(false);
         private static ConcurrentDictionary<string, Socket> clients = new ConcurrentDictionary<string, Socket>();
+        // Number of commands each client socket still waits to have answered.
+        private static ConcurrentDictionary<Socket, int> unanswered = new ConcurrentDictionary<Socket, int>();
         public static ConcurrentQueue<Tuple<string, string>> Queue {get;set;}
         public static ConcurrentQueue<Tuple<string, string>> QueueRe { get; set; }
 
@@ -93,6 +98,7 @@ namespace ElzabRemotePrinter
                         Socket s = null;
                         
                         while (!clients.TryGetValue(line.Item2, out s)) ;
+                        unanswered.AddOrUpdate(s, 0, (socket, count) => count - 1);
                         Send(s, line.Item1);
                     }
                 }
@@ -134,14 +140,23 @@ namespace ElzabRemotePrinter
             StateObject state = (StateObject)ar.AsyncState;
             Socket handler = state.workSocket;
 
-            // Read data from the client socket. 
-            int bytesRead = handler.EndReceive(ar);
+            // Read data from the client socket; a connection reset by the client reads as closed.
+            int bytesRead = 0;
+            try
+            {
+                bytesRead = handler.EndReceive(ar);
+            }
+            catch (SocketException)
+            {
+            }
 
             if (bytesRead > 0)
             {
                 // There  might be more data to be read, so
                 // store the data received so far.
-                state.sb.Append(Encoding.UTF8.GetString(state.buffer, 0, bytesRead));
+                char[] chars = new char[state.decoder.GetCharCount(state.buffer, 0, bytesRead)];
+                state.decoder.GetChars(state.buffer, 0, bytesRead, chars, 0);
+                state.sb.Append(chars);
                 
                 //Check if there is full command send (with <command> </command> tags) and separate each and enqueue to string executor. 
                 string str = "";
@@ -151,11 +166,26 @@ namespace ElzabRemotePrinter
                     str = state.sb.ToString().Substring(0, state.sb.ToString().IndexOf("</command>") + 10);
                     state.sb.Remove(0, str.Length);
                     Queue.Enqueue(new Tuple<string,string>(str, handler.RemoteEndPoint.ToString()));
+                    unanswered.AddOrUpdate(handler, 1, (socket, count) => count + 1);
                 }
                 // Start receiving the data.
                     handler.BeginReceive(state.buffer, 0, StateObject.BufferSize, 0,
                         new AsyncCallback(ReadCallback), state);
                 
+            }
+            else
+            {
+                // The client has closed the connection: its socket is released, unless the client
+                // still waits for answers.
+                int count;
+                if (!unanswered.TryGetValue(handler, out count) || count == 0)
+                {
+                    Socket tmp;
+                    foreach (var client in clients.Where(c => c.Value == handler))
+                        clients.TryRemove(client.Key, out tmp);
+                    unanswered.TryRemove(handler, out count);
+                    handler.Close();
+                }
             }
         }
 

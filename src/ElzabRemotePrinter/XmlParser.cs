@@ -320,8 +320,7 @@ namespace ElzabRemotePrinter
             NonFiscalPrintoutLine.Alignment align = NonFiscalPrintoutLine.Alignment.TO_LEFT;
 
             text = i.SelectSingleNode("text").FirstChild.Value;
-            // An unknown alignment throws inside this try and is swallowed, so the line is printed
-            // left-aligned.
+            // A missing or empty align leaves the line left-aligned; an unknown one is an error.
             try
             {
                 alignment = i.SelectSingleNode("align").FirstChild.Value;
@@ -340,7 +339,7 @@ namespace ElzabRemotePrinter
                         throw new Exception("Unknown alignment \"" + alignment + "\"");
                 }
             }
-            catch
+            catch (NullReferenceException)
             {
 
             }
