@@ -120,8 +120,9 @@ namespace ElzabRemotePrinter.Tests
         [Fact]
         public void APrinterRefusalLeavesThePrinterReadyForTheNextCommand()
         {
-            Send(Command("<receipt><item><name>X</name><price>1.00</price><tax_rate>H</tax_rate></item></receipt>"));
+            var (_, printed) = SendAndRead(Command("<receipt><item><name>X</name><price>1.00</price><tax_rate>H</tax_rate></item></receipt>"));
 
+            Assert.EndsWith("*** INTERRUPTED ***\n", printed);
             Assert.Equal(OK, Send(Command("<receipt><item><name>Y</name><price>1.00</price><tax_rate>A</tax_rate></item></receipt>")));
         }
     }

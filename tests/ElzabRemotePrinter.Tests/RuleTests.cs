@@ -1,11 +1,17 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Threading;
 using System.Xml.Linq;
 using Receipt;
 using Receipt.ElzabdrModule;
+using Receipt.ReceiptElements;
 using Xunit;
 using static ElzabRemotePrinter.Tests.RunningProgram;
 
@@ -13,7 +19,8 @@ namespace ElzabRemotePrinter.Tests
 {
     /// <summary>
     /// The rules the jobs rest on: the printers list and its file, XmlParser's reading of items,
-    /// the listener's framing and the cutting of long texts.
+    /// the listener's framing and connections, the cutting of long texts and the Receipt library's
+    /// documents.
     /// </summary>
     [Collection("program")]
     public class RuleTests
@@ -43,6 +50,13 @@ namespace ElzabRemotePrinter.Tests
                 var loaded = new ConcurrentDictionary<string, ConnectionDefinition>();
                 new Printers(loaded).LoadFromFile();
                 Assert.Empty(loaded);
+
+                File.WriteAllText("printers", "<ArrayOfConnectionDefinition><ConnectionDefinition><ConnectionType>SERIAL_USB</ConnectionType>"
+                    + "<Ip /><SerialPort>COM5</SerialPort><BaudRate>9600</BaudRate><Name>no address</Name></ConnectionDefinition></ArrayOfConnectionDefinition>");
+                var withoutAddress = new Printers(new ConcurrentDictionary<string, ConnectionDefinition>());
+                withoutAddress.LoadFromFile();
+                withoutAddress.SaveToFile();
+                Assert.DoesNotContain("<Ip>", File.ReadAllText("printers"));
 
                 var printers = new Printers(new ConcurrentDictionary<string, ConnectionDefinition>());
                 printers.AddConnection(new ConnectionDefinition(IPAddress.Parse("127.0.0.2"), 1002, "tcp", true));
@@ -91,6 +105,25 @@ namespace ElzabRemotePrinter.Tests
         }
 
         [Fact]
+        public void AClientThatResetsItsConnectionIsLetGoAndOthersAreStillServed()
+        {
+            string command = "<command><printer_id>1</printer_id><read_unique_number/></command>";
+            Send(command);
+
+            var reset = new TcpClient("127.0.0.1", 9999).Client;
+            reset.LingerState = new LingerOption(true, 0);
+            reset.Close();
+            Assert.Contains("<result>OK</result>", Send(command));
+
+            // Every client has gone, so the listener holds no connection.
+            var clients = (ConcurrentDictionary<string, Socket>)typeof(AsynchronousSocketListener)
+                .GetField("clients", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            for (int i = 0; i < 50 && !clients.IsEmpty; i++)
+                Thread.Sleep(100);
+            Assert.Empty(clients);
+        }
+
+        [Fact]
         public void MatchTextLengthCutsLongTextsToThePrintersLineElseThePrinterRefusesThem()
         {
             string text = new string('N', 38) + "-cut-off";
@@ -109,6 +142,63 @@ namespace ElzabRemotePrinter.Tests
             {
                 Elzabdr.matchTextLenght = true;
             }
+        }
+
+        [Theory]
+        [InlineData(true, true, 1000, @"  Discount +-1\.00\n-+\nTOTAL PLN +9\.00\n")]
+        [InlineData(true, false, 100, @"  Discount +-1\.00\n-+\nTOTAL PLN +9\.00\n")]
+        [InlineData(false, true, 1000, @"  Surcharge +1\.00\n-+\nTOTAL PLN +11\.00\n")]
+        [InlineData(false, false, 100, @"  Surcharge +1\.00\n-+\nTOTAL PLN +11\.00\n")]
+        public void ADiscountOrSurchargeEndingAReceiptOrAnInvoiceIsAppliedAsGiven(bool isDiscount, bool isPercentage, int amount, string ending)
+        {
+            foreach (var document in new SalesDocument[] { new SingleReceipt(), new SingleInvoice("FV/1", new List<string> { "Buyer" }, "1234567890") })
+            {
+                document.AddElement(new ReceiptItem("Tea", 1000, 1, false, 1, 0, 0, "szt."));
+                document.discountSurcharge = new DiscountSurcharge(isDiscount, amount, isPercentage);
+
+                Assert.Matches(ending, PrintedOnALink(document));
+            }
+        }
+
+        [Fact]
+        public void AReceiptWithPharmacyItemsIsRefusedByAnOrdinaryPrinter()
+        {
+            foreach (bool withOrdinaryItem in new[] { false, true })
+            {
+                var receipt = new SingleReceipt();
+                if (withOrdinaryItem)
+                    receipt.AddElement(new ReceiptItem("Tea", 1000, 1, false, 1, 0, 0, "szt."));
+                receipt.AddElement(new PharmacyReceiptItem("Aspirin", 999, 1, false, 1, 0, "szt.", "Rp", "123", 500, "50%"));
+
+                Assert.Throws<ReceiptException>(() => PrintedOnALink(receipt));
+            }
+        }
+
+        [Fact]
+        public void ACurrencyPaymentIsCountedAtItsRateWhateverTheCulture()
+        {
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("pl-PL");
+            try
+            {
+                var receipt = new SingleReceipt();
+                receipt.AddElement(new ReceiptItem("Tea", 1000, 1, false, 1, 0, 0, "szt."));
+                receipt.AddElement(new CurrencyPayment("EUR", 300, "4.25"));
+
+                Assert.Matches(@"Paid in EUR 3\.00 at 4\.25 = 12\.75\nCHANGE +2\.75\n", PrintedOnALink(receipt));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
+        public void ASimpleInvoiceWritesItsBuyerAndNipToTheInputFile()
+        {
+            var invoice = new SingleInvoice("FV/1", new List<string> { "Buyer Co" }, "1234567890");
+
+            Assert.Equal(new[] { "F\tFV/1\tBuyer Co\t\t\t\t\t\t1234567890" }, invoice.GetReceiptInputFileLines());
         }
     }
 }

@@ -79,10 +79,35 @@ namespace ElzabRemotePrinter.Tests
         /// </summary>
         public static (string answer, string printed) SendAndRead(string command)
         {
+            string answer = null;
+            string printed = PrintedBy(() => answer = Send(command));
+            return (answer, printed);
+        }
+
+        /// <summary>
+        /// What the printer printed while the action ran.
+        /// </summary>
+        public static string PrintedBy(Action action)
+        {
             int before = File.Exists(PaperFile) ? File.ReadAllBytes(PaperFile).Length : 0;
-            string answer = Send(command);
+            action();
             byte[] paper = File.Exists(PaperFile) ? File.ReadAllBytes(PaperFile) : new byte[0];
-            return (answer, Encoding.UTF8.GetString(paper, before, paper.Length - before));
+            return Encoding.UTF8.GetString(paper, before, paper.Length - before);
+        }
+
+        /// <summary>
+        /// Sends a document of the Receipt library to the printer over a link of its own, as the
+        /// executor does.
+        /// </summary>
+        internal static string PrintedOnALink(Receipt.IOperationOnPrinter document)
+        {
+            var link = new Receipt.TcpConnection("127.0.0.1", 1001, 8);
+            return PrintedBy(() =>
+            {
+                link.Connect();
+                try { document.SendToPrinter(); }
+                finally { link.Disconnect(); }
+            });
         }
 
         public void Dispose()
