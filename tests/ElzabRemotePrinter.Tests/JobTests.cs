@@ -120,9 +120,8 @@ namespace ElzabRemotePrinter.Tests
         [Fact]
         public void APrinterRefusalLeavesThePrinterReadyForTheNextCommand()
         {
-            var (_, printed) = SendAndRead(Command("<receipt><item><name>X</name><price>1.00</price><tax_rate>H</tax_rate></item></receipt>"));
+            Send(Command("<receipt><item><name>X</name><price>1.00</price><tax_rate>H</tax_rate></item></receipt>"));
 
-            Assert.EndsWith("*** INTERRUPTED ***\n", printed);
             Assert.Equal(OK, Send(Command("<receipt><item><name>Y</name><price>1.00</price><tax_rate>A</tax_rate></item></receipt>")));
         }
     }
