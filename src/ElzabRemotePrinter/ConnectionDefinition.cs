@@ -33,7 +33,7 @@ namespace ElzabRemotePrinter
         /// written as no element.
         /// </summary>
         [XmlElement("Ip")]
-        public string MasterIPForXml
+        public string IpForXml
         {
             get { return this.Ip?.ToString(); }
             set

@@ -184,7 +184,7 @@ namespace ElzabRemotePrinter
             connectionSerialsList[connectionSerialsList.Count - 1].SelectedText = connection.SerialPort;
             connectionSerialsList[connectionSerialsList.Count - 1].Text = connection.SerialPort;
             connectionBaudrateList[connectionBaudrateList.Count - 1].SelectedItem = connection.BaudRate;
-            connectionIpList[connectionIpList.Count - 1].Text = connection.MasterIPForXml;
+            connectionIpList[connectionIpList.Count - 1].Text = connection.IpForXml;
             connectionTcpPortList[connectionTcpPortList.Count - 1].Value = connection.TcpPort;
             connectionActiveList[connectionActiveList.Count - 1].Checked = connection.Active;
 

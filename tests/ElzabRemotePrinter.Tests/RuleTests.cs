@@ -66,7 +66,7 @@ namespace ElzabRemotePrinter.Tests
 
                 Assert.Equal(new[] { "serial", "tcp" }, loaded.Keys.OrderBy(k => k));
                 var tcp = loaded["tcp"];
-                Assert.Equal((ConnectionDefinition.PrinterConnectionType.TCP_IP, "127.0.0.2", 1002, true), (tcp.ConnectionType, tcp.MasterIPForXml, tcp.TcpPort, tcp.Active));
+                Assert.Equal((ConnectionDefinition.PrinterConnectionType.TCP_IP, "127.0.0.2", 1002, true), (tcp.ConnectionType, tcp.IpForXml, tcp.TcpPort, tcp.Active));
                 var serial = loaded["serial"];
                 Assert.Equal((ConnectionDefinition.PrinterConnectionType.SERIAL_USB, "COM4", 19200, false), (serial.ConnectionType, serial.SerialPort, serial.BaudRate, serial.Active));
             }

@@ -42,7 +42,7 @@ namespace ElzabRemotePrinter.Tests
             using (new ElzabRemotePrinter(connections))
             {
                 Assert.Equal(new[] { "1", "2" }, connections.Keys.OrderBy(k => k));
-                Assert.Equal("127.0.0.1", connections["1"].MasterIPForXml);
+                Assert.Equal("127.0.0.1", connections["1"].IpForXml);
                 Assert.False(connections["2"].Active);
             }
         }
