@@ -170,9 +170,11 @@ namespace Receipt.ElzabdrModule
 
         public static void AdvancePayment(Int32 value, Int32 taxRate, String articleName) => Check(ImportedMethods.advancePayment(value, taxRate, articleName));
 
-        public static void CurrencyPayment1(String a, String b, Int32 c, Int32 d, Int32 e) => Check(ImportedMethods.pCurrencyPayment1(a, b, c, d, e));
+        public static void CurrencyPayment1(String currencyName, String exchangeRate, Int32 quantity, Int32 subtotal, Int32 sendNow) =>
+            Check(ImportedMethods.pCurrencyPayment1(currencyName, exchangeRate, quantity, subtotal, sendNow));
 
-        public static void CurrencyPayment2(UInt32 a, UInt32 b, Int32 c, Int32 d, Int32 e) => Check(ImportedMethods.pCurrencyPayment2(a, b, c, d, e));
+        public static void CurrencyPayment2(UInt32 valueInAdditionalCurrency, UInt32 equivalentInBaseCurrency, Int32 change, Int32 isChangeInAdditionalCurrency, Int32 sendNow) =>
+            Check(ImportedMethods.pCurrencyPayment2(valueInAdditionalCurrency, equivalentInBaseCurrency, change, isChangeInAdditionalCurrency, sendNow));
 
         /// <summary>
         /// Pays in the first additional currency.

@@ -278,13 +278,13 @@ namespace Receipt.ElzabdrModule
             String Name, UInt32 PaidInForeignCurrency, Int32 ExchangeRate, Int32 QAC, UInt32 PaidInBaseCurrency);
 
         [DllImport("elzabdr.dll", EntryPoint = "pCurrencyPayment1", CallingConvention = CallingConvention.StdCall)]
-        internal static extern Int32 pCurrencyPayment1(String a, String b, Int32 c, Int32 d, Int32 e);
+        internal static extern Int32 pCurrencyPayment1(String currencyName, String exchangeRate, Int32 quantity, Int32 subtotal, Int32 sendNow);
 
         /// <summary>
         /// These UInt32 amounts have the same wrap-around rule as in pAdditionalCurrencyPayment.
         /// </summary>
         [DllImport("elzabdr.dll", EntryPoint = "pCurrencyPayment2", CallingConvention = CallingConvention.StdCall)]
-        internal static extern Int32 pCurrencyPayment2(UInt32 a, UInt32 b, Int32 c, Int32 d, Int32 e);
+        internal static extern Int32 pCurrencyPayment2(UInt32 valueInAdditionalCurrency, UInt32 equivalentInBaseCurrency, Int32 change, Int32 isChangeInAdditionalCurrency, Int32 sendNow);
 
         /// <summary>
         /// The four status values come back by ref and are valid only when the call succeeds.
