@@ -144,13 +144,12 @@ namespace ElzabRemotePrinter
         public string ToXml()
         {
             XmlSerializer xmlSerializer = new XmlSerializer(typeof(ConnectionDefinition));
-            ConnectionDefinition c = this;
             string result = "";
             using (var writer = new StringWriter())
             {
                 using (XmlWriter xmlWriter = XmlWriter.Create(writer))
                 {
-                    xmlSerializer.Serialize(xmlWriter, c);
+                    xmlSerializer.Serialize(xmlWriter, this);
                     result = writer.ToString();
                 }
             }

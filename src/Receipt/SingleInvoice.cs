@@ -81,7 +81,7 @@ namespace Receipt
                 // An invoice with no elements is reported as done without printing anything.
                 if (listOfElements.Count == 0)
                 {
-                    report = new Report(0, "", false, new[] { Tuple.Create("type", "invoice"), Tuple.Create("invoice_number", (number)), Tuple.Create("unique_number", nUniNumber.ToString()) });
+                    report = new Report(0, "", false, new[] { Tuple.Create("type", "invoice"), Tuple.Create("invoice_number", number), Tuple.Create("unique_number", nUniNumber) });
                     return;
                 }
 
@@ -151,13 +151,13 @@ namespace Receipt
                     Elzabdr.PrintControl(0);
                 }
 
-                report = new Report(0, "", false, new[] { Tuple.Create("type", "invoice"), Tuple.Create("invoice_number", (number)), Tuple.Create("unique_number", nUniNumber.ToString()) });
+                report = new Report(0, "", false, new[] { Tuple.Create("type", "invoice"), Tuple.Create("invoice_number", number), Tuple.Create("unique_number", nUniNumber) });
             }
             catch (ElzabdrException ex)
             {
                 // Error 0x70 marks the report as needing paper; nUniNumber stays empty if the
                 // first read failed.
-                report = new Report(ex.errorNumber, ex.Message, ex.errorNumber == 0x70, new[] { Tuple.Create("type", "invoice"), Tuple.Create("invoice_number", (number)), Tuple.Create("unique_number", nUniNumber.ToString()) });
+                report = new Report(ex.errorNumber, ex.Message, ex.errorNumber == 0x70, new[] { Tuple.Create("type", "invoice"), Tuple.Create("invoice_number", number), Tuple.Create("unique_number", nUniNumber) });
                 throw ex;
             }
 

@@ -56,7 +56,7 @@ namespace Receipt
                 // with pharmacy items for another printer is refused.
                 if (numberOfItems == 0 && numberOfPharmaItems == 0 && !Receipt.ElzabdrModule.Elzabdr.IsPrinterPharmacy())     //It must be at least one item on the receipt if the printer isn't pharmacy printer
                 {
-                    report = new Report(0, "", false, Tuple.Create("type", "receipt"), Tuple.Create("receipt_number", receiptNumber.ToString()), Tuple.Create("unique_number", uniqueNumber.ToString()));
+                    report = new Report(0, "", false, Tuple.Create("type", "receipt"), Tuple.Create("receipt_number", receiptNumber.ToString()), Tuple.Create("unique_number", uniqueNumber));
                     return;
                 }
 

@@ -17,7 +17,7 @@ namespace Receipt {
             Receipt.ElzabdrModule.Elzabdr.CommunicationInit2(ip, tcpPort, timeout);
         }
 
-        public override string GetReceiptInputFileLine() => ip + "\t" + tcpPort.ToString() + "\t" + timeout.ToString() + "";
+        public override string GetReceiptInputFileLine() => ip + "\t" + tcpPort.ToString() + "\t" + timeout.ToString();
 
         private string ip;
         private int tcpPort;

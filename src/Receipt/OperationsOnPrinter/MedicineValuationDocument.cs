@@ -31,7 +31,7 @@ namespace Receipt.OperationsOnPrinter
             // quantity carries decimalPoint implied decimals, e.g. quantity 1500 at 3 decimals is
             // 1.5; at price 1999 that gives 2998.5, rounded away from zero to 2999.
             double fPrice = price;
-            double fQuantity = quantity / Math.Pow(10, decimalPoint); ;
+            double fQuantity = quantity / Math.Pow(10, decimalPoint);
             this.value = (int)Math.Round(fPrice * fQuantity, 0, MidpointRounding.AwayFromZero);
             this.isFirst = false;
             this.isLast = false;
@@ -58,7 +58,7 @@ namespace Receipt.OperationsOnPrinter
             this.line2 = line2;
             this.line3 = line3;
             double fPrice = price;
-            double fQuantity = quantity / Math.Pow(10, decimalPoint); ;
+            double fQuantity = quantity / Math.Pow(10, decimalPoint);
             this.value = (int)Math.Round(fPrice * fQuantity, 0, MidpointRounding.AwayFromZero);
             this.isFirst = false;
             this.isLast = false;

@@ -63,7 +63,7 @@ namespace Receipt.ReceiptElements
         {
             if(paymentType == 3)
             {
-                return "W\t3\t" + currencyName + "\t" + valueInAdditionalCurrency.ToString() + "\t" + exchangeRate.ToString();
+                return "W\t3\t" + currencyName + "\t" + valueInAdditionalCurrency.ToString() + "\t" + exchangeRate;
             }
 
             return "";
