@@ -92,7 +92,7 @@ namespace Receipt.OperationsOnPrinter
                 }
                 catch(ElzabdrException e)
                 {
-                    // Error 112 is the only code whose report takes true as its third argument.
+                    // Error 112 (0x70) is reported as a need to refill paper.
                     this.report = new Report(e.errorNumber, e.Message, e.errorNumber == 112, Tuple.Create("type", "other_operations"));
                     throw e;
                 }
