@@ -22,6 +22,8 @@ namespace ElzabRemotePrinter
         public StringBuilder sb = new StringBuilder();
         // Keeps a character split between two reads until its last bytes arrive.
         public Decoder decoder = Encoding.UTF8.GetDecoder();
+        // Client address, read once: a client that has reset its connection has none.
+        public string endPoint;
     }
 
     public class AsynchronousSocketListener
@@ -122,12 +124,22 @@ namespace ElzabRemotePrinter
             // Create the state object.
             StateObject state = new StateObject();
             state.workSocket = handler;
-            if (clients.Keys.Contains(handler.RemoteEndPoint.ToString()))
+            // A client that has reset its connection right after connecting is let go.
+            try
+            {
+                state.endPoint = handler.RemoteEndPoint.ToString();
+            }
+            catch (SocketException)
+            {
+                handler.Close();
+                return;
+            }
+            if (clients.Keys.Contains(state.endPoint))
             {
                 Socket tmp;
-                while (!clients.TryRemove(handler.RemoteEndPoint.ToString(), out tmp)) ;
+                while (!clients.TryRemove(state.endPoint, out tmp)) ;
             }
-            while (!clients.TryAdd(handler.RemoteEndPoint.ToString(), handler)) ;
+            while (!clients.TryAdd(state.endPoint, handler)) ;
 
             handler.BeginReceive(state.buffer, 0, StateObject.BufferSize, 0,
                 new AsyncCallback(ReadCallback), state);
@@ -165,7 +177,7 @@ namespace ElzabRemotePrinter
                      
                     str = state.sb.ToString().Substring(0, state.sb.ToString().IndexOf("</command>") + 10);
                     state.sb.Remove(0, str.Length);
-                    Queue.Enqueue(new Tuple<string,string>(str, handler.RemoteEndPoint.ToString()));
+                    Queue.Enqueue(new Tuple<string,string>(str, state.endPoint));
                     unanswered.AddOrUpdate(handler, 1, (socket, count) => count + 1);
                 }
                 // Start receiving the data.
@@ -179,14 +191,19 @@ namespace ElzabRemotePrinter
                 // still waits for answers.
                 int count;
                 if (!unanswered.TryGetValue(handler, out count) || count == 0)
-                {
-                    Socket tmp;
-                    foreach (var client in clients.Where(c => c.Value == handler))
-                        clients.TryRemove(client.Key, out tmp);
-                    unanswered.TryRemove(handler, out count);
-                    handler.Close();
-                }
+                    LetGo(handler);
             }
+        }
+
+        // Releases the socket of a client that has gone.
+        private static void LetGo(Socket handler)
+        {
+            Socket tmp;
+            foreach (var client in clients.Where(c => c.Value == handler))
+                clients.TryRemove(client.Key, out tmp);
+            int count;
+            unanswered.TryRemove(handler, out count);
+            handler.Close();
         }
 
         private static void Send(Socket handler, String data)
@@ -194,9 +211,16 @@ namespace ElzabRemotePrinter
             // Convert the string data to byte data using UTF8 encoding.
             byte[] byteData = Encoding.UTF8.GetBytes(data);
 
-            // Begin sending the data to the remote device.
-            handler.BeginSend(byteData, 0, byteData.Length, 0,
-                new AsyncCallback(SendCallback), handler);
+            // Begin sending the data to the remote device; a client that has reset its connection is let go.
+            try
+            {
+                handler.BeginSend(byteData, 0, byteData.Length, 0,
+                    new AsyncCallback(SendCallback), handler);
+            }
+            catch (SocketException)
+            {
+                LetGo(handler);
+            }
         }
 
         private static void SendCallback(IAsyncResult ar)

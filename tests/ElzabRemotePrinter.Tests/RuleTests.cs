@@ -7,6 +7,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
+using System.Text;
 using System.Threading;
 using System.Xml.Linq;
 using Receipt;
@@ -110,10 +111,26 @@ namespace ElzabRemotePrinter.Tests
             string command = "<command><printer_id>1</printer_id><read_unique_number/></command>";
             Send(command);
 
-            var reset = new TcpClient("127.0.0.1", 9999).Client;
-            reset.LingerState = new LingerOption(true, 0);
-            reset.Close();
-            Assert.Contains("<result>OK</result>", Send(command));
+            // A client resets right after it connects, right after a whole command, and while its answer
+            // is owed: that answer is held back until the reset has been read. The first two race the
+            // listener, so each is tried a few times.
+            var answers = AsynchronousSocketListener.QueueRe;
+            for (int attempt = 0; attempt < 5; attempt++)
+                foreach (var (sent, answerOwed) in new[] { ("", false), (command, false), (command, true) })
+                {
+                    if (answerOwed)
+                        AsynchronousSocketListener.QueueRe = new ConcurrentQueue<Tuple<string, string>>();
+                    var reset = new TcpClient("127.0.0.1", 9999).Client;
+                    reset.Send(Encoding.UTF8.GetBytes(sent));
+                    for (int i = 0; i < 50 && answerOwed && answers.IsEmpty; i++)
+                        Thread.Sleep(100);
+                    reset.LingerState = new LingerOption(true, 0);
+                    reset.Close();
+                    if (answerOwed)
+                        Thread.Sleep(200);
+                    AsynchronousSocketListener.QueueRe = answers;
+                    Assert.Contains("<result>OK</result>", Send(command));
+                }
 
             // Every client has gone, so the listener holds no connection.
             var clients = (ConcurrentDictionary<string, Socket>)typeof(AsynchronousSocketListener)
